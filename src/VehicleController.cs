@@ -223,7 +223,7 @@ public class VehicleController : MonoBehaviour
             if (val * Time.fixedDeltaTime > sidewaysSpeedMag)
                 val = sidewaysSpeedMag / Time.fixedDeltaTime;
 				
-            val = (sidewaysSpeed >= 0) ? -val : val;
+            val = (sidewaysSpeed >= 0) ? val : -val;
 						
 			rigidbody.AddForceAtPosition(-transform.right * val * rigidbody.mass, transform.position + body.sidewaysPosition);
 
@@ -240,7 +240,6 @@ public class VehicleController : MonoBehaviour
                 if (rollingFriction > s * 0.9f)
                     rollingFriction = s * 0.9f;
 
-                rollingFriction = (speed > 0) ? -rollingFriction : rollingFriction;
                 // Less rolling friction while sliding sideways, so drifts keep their momentum.
                 rollingFriction *= 1 - sidewaysSpeedMag * Time.fixedDeltaTime;
                 rigidbody.AddForce(-rigidbody.velocity.normalized * rollingFriction, ForceMode.VelocityChange);

@@ -97,6 +97,7 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() where T : class { return components.OfType<T>().FirstOrDefault(); }
+		public T[] GetComponents<T>() where T : class { return components.OfType<T>().ToArray(); }
 
 		public Component GetComponent(Type type) { return components.FirstOrDefault(type.IsInstanceOfType); }
 
