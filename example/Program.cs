@@ -11,7 +11,7 @@ using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
 using Object = UnityEngine.Object;
 
-static class Program
+public static class Program
 {
 	/// <summary>The objects of the loaded scene by name, inactive ones too, for arguments such as SwitchTo's panel.</summary>
 	static Dictionary<string, GameObject> named = new Dictionary<string, GameObject>();
@@ -22,15 +22,7 @@ static class Program
 	static void Main(string[] args)
 	{
 		if (args.Length > 0) Engine.language = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), args[0], true);
-
-		Engine.AddScene("splash", Splash);
-		Engine.AddScene("menu", Menu);
-		Engine.AddScene("loading", () => Add<Loading>("Loading", null));
-		for (int s = 0; s < 3; s++)
-		{
-			for (int l = 0; l < 4; l++) Engine.AddScene(s + "_" + l, Race);
-		}
-
+		AddScenes();
 		Application.LoadLevel("splash");
 		Engine.Frame();
 		string line = "";
@@ -40,6 +32,18 @@ static class Program
 			Engine.Frame();
 			Show();
 			line = Console.ReadLine();
+		}
+	}
+
+	/// <summary>Registers a builder for every scene the scripts load.</summary>
+	public static void AddScenes()
+	{
+		Engine.AddScene("splash", Splash);
+		Engine.AddScene("menu", Menu);
+		Engine.AddScene("loading", () => Add<Loading>("Loading", null));
+		for (int s = 0; s < 3; s++)
+		{
+			for (int l = 0; l < 4; l++) Engine.AddScene(s + "_" + l, Race);
 		}
 	}
 
