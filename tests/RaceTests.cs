@@ -130,7 +130,7 @@ public class RaceTests
 	}
 
 	[Fact]
-	public void DifferentialSplitsTheDriveByLockAndGrip()
+	public void DifferentialSplitsTheDriveByLockAndGripAndHoldsTheRoll()
 	{
 		Game.Fresh();
 		VehicleDifferential differential = null;
@@ -148,37 +148,19 @@ public class RaceTests
 		left.ground = 140;
 		differential.SetRPM(100);
 		Assert.Equal(new[] { 120f, 80f }, new[] { left.rpm, right.rpm });
-
 		differential.SetRPM(0);
 		Assert.Equal(new[] { 0f, 0f }, new[] { left.rpm, right.rpm });
-
 		differential.differentialLock = 1;
 		differential.gearRatio = 2;
 		differential.SetRPM(100);
 		Assert.Equal(new[] { 200f, 200f }, new[] { left.rpm, right.rpm });
-	}
 
-	[Fact]
-	public void AntiRollGivesEachSideTheOtherTravelOnlyWithBothOnTheGround()
-	{
-		Game.Fresh();
-		VehicleDifferential differential = null;
-		Side left = null, right = null;
-		Engine.Build(() =>
-		{
-			GameObject go = new GameObject("Axle");
-			differential = go.AddComponent<VehicleDifferential>();
-			differential.left = left = go.AddComponent<Side>();
-			differential.right = right = go.AddComponent<Side>();
-			differential.stabilizer = 5;
-		});
+		differential.stabilizer = 5;
 		left.distance = 0.2f;
 		right.distance = 0.4f;
-
 		Engine.Frame();
 		Assert.Equal(new[] { 0.4f, 0.2f }, new[] { left.stabilizerDistance, right.stabilizerDistance });
-
-		left.stabilizerDistance = right.stabilizerDistance = -1;
+		left.stabilizerDistance = -1;
 		right.grounded = 0;
 		Engine.Frame();
 		Assert.Equal(-1, left.stabilizerDistance);
@@ -196,6 +178,9 @@ public class RaceTests
 		Assert.True(wheel.GetForwardValue() < 0);
 		Assert.Equal(wheel.GetForwardValue(), wheel.GetEngineFeedback());
 		wheel.Brake(1);
+		wheel.SetRPM(1000);
+		Assert.InRange(wheel.GetDifferenceVelocity(), -0.1f, 0.1f);
+		wheel.Handbrake(true);
 		wheel.SetRPM(1000);
 		Assert.InRange(wheel.GetDifferenceVelocity(), -0.1f, 0.1f);
 

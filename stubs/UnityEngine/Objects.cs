@@ -153,7 +153,7 @@ namespace UnityEngine
 		public Quaternion localRotation = Quaternion.identity;
 		public Vector3 localScale = Vector3.one;
 
-		public Transform parent { get { return parentTransform; } set { SetParent(value); } }
+		public Transform parent { get { return parentTransform; } }
 
 		/// <summary>Keeps the world position and rotation, as Unity does.</summary>
 		public void SetParent(Transform newParent)
