@@ -39,8 +39,8 @@ public class VehicleDifferential : VehicleChassis
         // Applies this axle's own ratio before splitting.
         value *= gearRatio;
 
-        // Fully locked: both sides get exactly the same RPM.
-        if (differentialLock == 1)
+        // Fully locked, or only one side connected: each side gets exactly the same RPM.
+        if (differentialLock == 1 || left == null || right == null)
         {
             if (left != null)
                 left.SetRPM(value);

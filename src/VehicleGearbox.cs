@@ -31,14 +31,14 @@ public class VehicleGearbox
     {
         this.engineRPM = engineRPM;
 
-        // A shift waits until RPM has stayed outside the band for maxRPMDelay seconds.
+        // An automatic shift waits until RPM has stayed outside the band for maxRPMDelay seconds.
         if (engineRPM >= gearUpRPM || engineRPM <= gearDownRPM)
             changeRPMDelay -= Time.deltaTime;
         else
             changeRPMDelay = maxRPMDelay;
 
         // Gear shift over manual control (Input.keyboard)
-        if (!automatic && (changeRPMDelay <= 0))
+        if (!automatic)
         {
             // Q shifts up, Z shifts down; the length checks keep the index within the ratio
             // arrays.

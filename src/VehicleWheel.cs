@@ -77,6 +77,7 @@ public class VehicleWheel : VehicleChassis
         // Keeping this inside 0..1 means distance (also 0..1) never reaches a zero divisor in the
         // tilt factor below.
         rotationCenterPos = Mathf.Clamp(rotationCenterPos, 0, 1);
+        lastPosition = transform.position;
     }
 
     void FixedUpdate()
@@ -180,7 +181,7 @@ public class VehicleWheel : VehicleChassis
             (touchGround) &&
             (Mathf.Abs(diffVelocity) * Time.fixedDeltaTime > 0.1f))
         {
-            skidmarkID = Skidmarks.instance.AddSkidMark(visual.transform.position - transform.up * wheelRadius,
+            skidmarkID = Skidmarks.instance.AddSkidMark((visual != null) ? visual.transform.position - transform.up * wheelRadius : hitPoint,
                 transform.up, Mathf.Min(Mathf.Abs(diffVelocity) * Time.fixedDeltaTime - 0.1f, 0.2f), skidmarkID, skidmarkWidth);
         }
         else

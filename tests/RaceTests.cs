@@ -127,6 +127,13 @@ public class RaceTests
 		Engine.PressKey("z");
 		Engine.Frame();
 		Assert.Equal(0, player.gearbox.currentGear);
+
+		// Revs between the shift points do not hold back a key.
+		Engine.Run(0.3f);
+		player.engine.rpm = 3000;
+		Engine.PressKey("q");
+		Engine.Frame();
+		Assert.Equal(1, player.gearbox.currentGear);
 	}
 
 	[Fact]
@@ -154,6 +161,11 @@ public class RaceTests
 		differential.gearRatio = 2;
 		differential.SetRPM(100);
 		Assert.Equal(new[] { 200f, 200f }, new[] { left.rpm, right.rpm });
+		differential.right = null;
+		differential.differentialLock = 0.5f;
+		differential.SetRPM(50);
+		Assert.Equal(100, left.rpm);
+		differential.right = right;
 
 		differential.stabilizer = 5;
 		left.distance = 0.2f;
