@@ -71,7 +71,8 @@ public static class Program
 
 	/// <summary>
 	/// A click, touch or slider change as Unity's UI makes it: a public method of a component of the
-	/// object or of its parents, or a public field or property set; a button must be usable.
+	/// object or of its parents, or a public field or property set; a button must be usable. A dotted
+	/// member sets a field of a field, as the inspector does (gearbox.automatic).
 	/// </summary>
 	static void Call(string objectName, string member, string value)
 	{
@@ -91,18 +92,23 @@ public static class Program
 		{
 			foreach (Component component in t.gameObject.GetComponents<Component>())
 			{
-				Type type = component.GetType();
-				MethodInfo method = type.GetMethods().FirstOrDefault(m => m.Name == member && m.GetParameters().Length == (value == null ? 0 : 1));
+				object target = component;
+				string[] path = member.Split('.');
+				for (int i = 0; i + 1 < path.Length && target != null; i++) target = target.GetType().GetField(path[i])?.GetValue(target);
+				if (target == null) continue;
+				Type type = target.GetType();
+				string last = path[path.Length - 1];
+				MethodInfo method = type.GetMethods().FirstOrDefault(m => m.Name == last && m.GetParameters().Length == (value == null ? 0 : 1));
 				if (method != null)
 				{
-					object result = method.Invoke(component, value == null ? null : new[] { Convert(value, method.GetParameters()[0].ParameterType) });
+					object result = method.Invoke(target, value == null ? null : new[] { Convert(value, method.GetParameters()[0].ParameterType) });
 					if (method.ReturnType != typeof(void)) Console.WriteLine(result);
 					return;
 				}
-				FieldInfo field = type.GetField(member);
-				PropertyInfo property = type.GetProperty(member);
-				if (value != null && field != null) field.SetValue(component, Convert(value, field.FieldType));
-				else if (value != null && property != null && property.CanWrite) property.SetValue(component, Convert(value, property.PropertyType));
+				FieldInfo field = type.GetField(last);
+				PropertyInfo property = type.GetProperty(last);
+				if (value != null && field != null) field.SetValue(target, Convert(value, field.FieldType));
+				else if (value != null && property != null && property.CanWrite) property.SetValue(target, Convert(value, property.PropertyType));
 				else continue;
 				return;
 			}
@@ -149,7 +155,7 @@ public static class Program
 		{
 			foreach (VehicleController car in new[] { GameManager.player }.Concat(GameManager.bot))
 			{
-				Console.WriteLine("  " + car.name + " at " + car.transform.position + ", " + car.GetSpeed().ToString("0") + " km/h");
+				Console.WriteLine("  " + car.name + " at " + car.transform.position + ", " + car.GetSpeed().ToString("0") + " km/h, gear " + car.gearbox.currentGear);
 			}
 			WayPointList list = WayPointList.instance;
 			Console.WriteLine("  lap " + list.GetPlayerLap() + "/" + WayPointList.laps + ", place " + list.GetPlayerPos() + ", time " + list.GetPlayerTime().ToString("0.0") + ", nitro " + Nitro.instance.GetCharges());
