@@ -135,8 +135,8 @@ public class VehicleController : MonoBehaviour
 
         // Set up engine and chassis 
         engine.SetClutch(gearbox.GetClutch());
-        // Engine RPM divided by gear ratio, so it is a wheel RPM, not a ratio despite the name.
-        var currentGearRatio = gearbox.GetRPM(); // wheel RPM from the gearbox, 0 in neutral or while shifting
+        // Engine RPM divided by gear ratio.
+        var wheelRPM = gearbox.GetRPM(); // wheel RPM from the gearbox, 0 in neutral or while shifting
 
         steerMax = 1;
         // Control the steering
@@ -168,7 +168,7 @@ public class VehicleController : MonoBehaviour
         // Dividing by steerMax hands the chassis a full-range angle even though steer itself was
         // capped.
         chassis.SetSteer(steer / steerMax); 
-        chassis.SetRPM(currentGearRatio); 
+        chassis.SetRPM(wheelRPM); 
 
         float forwardValue = chassis.GetForwardValue();
 		
