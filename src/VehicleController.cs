@@ -39,7 +39,7 @@ public class VehicleController : MonoBehaviour
     private float touchX;
     private float touchY;
 
-    private float bandRotation = 0;
+    private float collisionRotation = 0;
     
     private int wayPointID;
     private Transform wayPointTransform;
@@ -246,7 +246,7 @@ public class VehicleController : MonoBehaviour
             }
 
             // Collision yaw kick decays by 30% per step on the ground and 90% in the air.
-            bandRotation = Mathf.Lerp(bandRotation, 0, .3f);
+            collisionRotation = Mathf.Lerp(collisionRotation, 0, .3f);
 
 
             if (dustParticle != null)
@@ -272,7 +272,7 @@ public class VehicleController : MonoBehaviour
             rigidbody.angularDrag = 0.1f;
 
             FlightStabilizer();
-            bandRotation = Mathf.Lerp(bandRotation, 0, .9f);
+            collisionRotation = Mathf.Lerp(collisionRotation, 0, .9f);
 
             if (dustParticle != null)
             {
@@ -283,7 +283,7 @@ public class VehicleController : MonoBehaviour
 
         // Always steers the body toward the current waypoint with a fixed torque, player or bot,
         // on top of any collision kick.
-        rigidbody.AddTorque(transform.up * (bandRotation + transform.InverseTransformPoint(targetPos).normalized.x * 500));
+        rigidbody.AddTorque(transform.up * (collisionRotation + transform.InverseTransformPoint(targetPos).normalized.x * 500));
     }
 
 
@@ -553,9 +553,9 @@ public class VehicleController : MonoBehaviour
             if (isGround && lp_n.z > 0)
             {
                 if (coll.collider.tag == "bound")
-                    bandRotation = -lp_n.x * 200000;
+                    collisionRotation = -lp_n.x * 200000;
                 else
-                    bandRotation = -lp_n.x * 100000;
+                    collisionRotation = -lp_n.x * 100000;
             }
 
             FlightStabilizer();
