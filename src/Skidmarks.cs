@@ -37,9 +37,9 @@ public class Skidmarks : MonoBehaviour
         {
             skidmarks[i] = new markSection();
         }
-        if (((MeshFilter)GetComponent(typeof(MeshFilter))).mesh == null)
+        if (GetComponent<MeshFilter>().mesh == null)
         {
-            ((MeshFilter)GetComponent(typeof(MeshFilter))).mesh = new Mesh();
+            GetComponent<MeshFilter>().mesh = new Mesh();
         }
     }
 
@@ -93,7 +93,7 @@ public class Skidmarks : MonoBehaviour
         if (!updated) return;
         updated = false;
 
-        Mesh mesh = ((MeshFilter)GetComponent(typeof(MeshFilter))).mesh;
+        Mesh mesh = GetComponent<MeshFilter>().mesh;
         mesh.Clear();
 
         int num = 0;

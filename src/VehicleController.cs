@@ -296,7 +296,7 @@ public class VehicleController : MonoBehaviour
     {
         engine.SoundUpdate(transform.position);
 
-        if ((bool)driftSound)
+        if (driftSound)
         {
             // Drift volume follows wheel slip, reaching 1 at slip of a third of a unit per physics
             // step.
@@ -316,7 +316,7 @@ public class VehicleController : MonoBehaviour
             }
         }
 
-        if ((bool)nitroSound)
+        if (nitroSound)
         {
             nitroVol = Mathf.MoveTowards(nitroVol, (isNitro) ? 1f : 0f, 3f * Time.deltaTime);
             float target_volume = nitroVol * (20 - Vector3.Distance(transform.position, GameManager.player.transform.position)) / 20;
@@ -590,7 +590,7 @@ public class VehicleController : MonoBehaviour
         if (coll.collider.tag == "bound" || coll.collider.tag == "car")
         {
 
-            if ((bool)crashSound)
+            if (crashSound)
             {
                 // Volume grows with impact speed but never below 0.3 before distance falloff.
                 float target_volume = Mathf.Clamp(coll.relativeVelocity.magnitude * Time.fixedDeltaTime, 0.3f, 1f);
