@@ -596,7 +596,7 @@ public class VehicleController : MonoBehaviour
                 float target_volume = Mathf.Clamp(coll.relativeVelocity.magnitude * Time.fixedDeltaTime, 0.3f, 1f);
                 target_volume *= (20 - Vector3.Distance(transform.position, GameManager.player.transform.position)) / 20;
                 crashSound.volume = target_volume;
-                crashSound.pitch = UnityEngine.Random.Range(0.8f, 1.2f);
+                crashSound.pitch = Random.Range(0.8f, 1.2f);
 
                 crashSound.Play();
             }
